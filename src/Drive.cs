@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using com.beltelor.ObroVia;
+using com.beltelor.LORVARELGame;
 
 /// <summary>
 /// Drives the player car, streams hill platforms, coins, balls and trees ahead of it, places the
@@ -66,7 +66,7 @@ public class Drive : MonoBehaviour
         // drifting.
         originY=Camera.main.transform.position.y;
 
-        ObroVia.instance.analytics.Event("Level", "Played", "Level nr. "+Menu.level, Menu.level, null, null);
+        LORVARELGame.instance.analytics.Event("Level", "Played", "Level nr. "+Menu.level, Menu.level, null, null);
 
         Instantiate(Resources.Load("ground"));
         sky=(GameObject)Instantiate(Resources.Load("sky"));
@@ -107,7 +107,7 @@ public class Drive : MonoBehaviour
         if (other.CompareTag("finish"))
         {
             Menu.state = 4;
-            ObroVia.instance.analytics.Event("Level", "Won", "Level nr. "+Menu.level, Menu.level, null, null);
+            LORVARELGame.instance.analytics.Event("Level", "Won", "Level nr. "+Menu.level, Menu.level, null, null);
             Menu.level++;
             Application.LoadLevel("Menu");
         }
@@ -180,8 +180,8 @@ public class Drive : MonoBehaviour
 
     public void OnApplicationQuit()
     {
-        if (ObroVia.instance.analytics != null)
-            ObroVia.instance.analytics.SessionEnd();
+        if (LORVARELGame.instance.analytics != null)
+            LORVARELGame.instance.analytics.SessionEnd();
     }
     /// <summary>
     /// Builds one random slope starting at startPoint and advances endPoint to its end. With r = 1
@@ -360,7 +360,7 @@ public class Drive : MonoBehaviour
             if (Mathf.Abs(speed) < 1f)
             {
                 Menu.state = 3;
-                ObroVia.instance.analytics.Event("Level", "Lost", "Level nr. "+Menu.level, Menu.level, null, null);
+                LORVARELGame.instance.analytics.Event("Level", "Lost", "Level nr. "+Menu.level, Menu.level, null, null);
                 Application.LoadLevel("Menu");
             }
         }
@@ -375,7 +375,7 @@ public class Drive : MonoBehaviour
         if (transform.position.y < -12)
         {
             Menu.state = 3;
-            ObroVia.instance.analytics.Event("Level", "Lost", "Level nr. "+Menu.level, Menu.level, null, null);
+            LORVARELGame.instance.analytics.Event("Level", "Lost", "Level nr. "+Menu.level, Menu.level, null, null);
             Application.LoadLevel("Menu");
         }
         // A speed change over 8 in one frame, such as a hard landing, starts half a second of

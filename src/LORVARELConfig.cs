@@ -155,7 +155,7 @@ public partial class LORVARELConfig {
         }
       }), AdNetworkEmitter.apply(cfg.getSubConfig("services"))
     ));
-    adsEnabledWhen = config.getSubConfig("ads.enabled-when").mapVal(cfg => {
+    adsEnabledWhen = config.getSubConfig("ads.enabled-when").mapVal<IConfig, IAdsEnabledWhen>(cfg => {
       var value = cfg.getString("value");
       switch (value) {
         case "never": return new AdsEnabledWhen.Never();

@@ -1,10 +1,9 @@
-using TLPLib;
+using com.beltelor.LORVARELGame;
 using UnityEngine;
-using com.beltelor.TLPLib.Functional;
-using TLPGame = com.beltelor.TLPGame;
+using com.beltelor.LORVARELLib.Functional;
 
 public class Menu : MonoBehaviour {
-	Option<TLPConfig> config = F.none<TLPConfig>();
+	Option<LORVARELConfig> config = F.none<LORVARELConfig>();
     bool[] levelsUnlocked = new bool[16];
 
     TLPAds ads;
@@ -105,7 +104,7 @@ public class Menu : MonoBehaviour {
 		for (int i = 1; i < 16; i++) {
 			levelsUnlocked [i] = PlayerPrefs.GetInt ("level" + i, 0) == 1;
 		}
-	    var game = TLPGame.TLPGame.instance;
+	    var game = LORVARELGame.instance;
 	    game.configuration.onSuccess(c => config = F.some(c));
 
         game.ads.onSuccess(_ads => {
@@ -166,7 +165,7 @@ public class Menu : MonoBehaviour {
 		// Car numbers are 1 to 4 and are handed to Drive through a static before the level screen
 		// opens.
 		Drive.car = carNr;
-        TLPGame.TLPGame.instance.analytics.Event("Action", "Picked car", "Car nr. " + carNr, carNr);
+        LORVARELGame.instance.analytics.Event("Action", "Picked car", "Car nr. " + carNr, carNr);
 
         state = STATE_LEVEL;
     }
@@ -359,7 +358,7 @@ public class Menu : MonoBehaviour {
 			jumpLevel++;
             // The last argument tells the upgrade types apart: 1 is jump, 2 is accelerometer, 3 is
             // max speed.
-            TLPGame.TLPGame.instance.analytics.Event("Action", "Upgraded", "Jump", 1);
+            LORVARELGame.instance.analytics.Event("Action", "Upgraded", "Jump", 1);
             // The cost labels keep their color in cached styles, and all three depend on the
             // shared coin total, so every label is recolored after any purchase.
             refreshAllUpgradeStates();
@@ -370,7 +369,7 @@ public class Menu : MonoBehaviour {
 		if (totalCoins >= getUpgradeCost(accLevel)) {
 			totalCoins -= getUpgradeCost(accLevel);
 			accLevel++;
-            TLPGame.TLPGame.instance.analytics.Event("Action", "Upgraded", "Accelerometer", 2);
+            LORVARELGame.instance.analytics.Event("Action", "Upgraded", "Accelerometer", 2);
             refreshAllUpgradeStates();
 		}
 	}
@@ -379,7 +378,7 @@ public class Menu : MonoBehaviour {
 		if (totalCoins >= getUpgradeCost(maxSpeedLevel)) {
 			totalCoins -= getUpgradeCost(maxSpeedLevel);
             maxSpeedLevel++;
-            TLPGame.TLPGame.instance.analytics.Event("Action", "Upgraded", "MaxSpeed", 3);
+            LORVARELGame.instance.analytics.Event("Action", "Upgraded", "MaxSpeed", 3);
             refreshAllUpgradeStates();
 		}
 	}
