@@ -122,10 +122,10 @@ public class Drive : MonoBehaviour
             if(i == level.GetLength(0) - 1){
                 endPoint=new Vector2((float) level[i,1], (float) level[i,2]);
                 float groundLength = 50 * (float) level[i,0];
-                // 0.017453292 converts degrees to radians; half the cosine run is added because
-                // the piece is positioned by its centre.
+                // 0.017453292 converts degrees to radians; half the run is added because the
+                // piece is positioned by its centre.
                 float xEnd = groundLength * Mathf.Cos(0.017453292F * Mathf.Abs( (float) level[i,3]))/2f;
-                float yEnd = groundLength * Mathf.Sin(0.017453292F * (float) level[i,3]);
+                float yEnd = groundLength * Mathf.Sin(0.017453292F * (float) level[i,3])/2f;
                 endPoint = endPoint + new Vector2(xEnd, yEnd);
             }
         }

@@ -166,7 +166,7 @@ public partial class LORVARELConfig {
         );
         // Anything other than never, always or unlicensed throws here. The "unlicensed" case
         // additionally requires both unlicensed.* keys.
-        default: throw new Exception(string.Format("Unknown 'ads enabled when': '{0}'", cfg));
+        default: throw new Exception(string.Format("Unknown 'ads enabled when': '{0}'", value));
       }
     });
     links = new Links(config.getSubConfig("links"));

@@ -195,7 +195,7 @@ public class Menu : MonoBehaviour {
 			}
 			if (GUI.Button(new Rect(Screen.width / 2 - Screen.width * 0.2f, Screen.height * 0.5f, Screen.width * 0.4f, Screen.height * 0.2f), "", GUIStyle.none)) {
 				state = STATE_QUIT;
-                this.ads.showQuitInterstitial();
+                if (this.ads != null) this.ads.showQuitInterstitial();
             }
 
 			break;
@@ -440,7 +440,7 @@ public class Menu : MonoBehaviour {
 
 
         // Escape steps back one screen. From the main screen it opens the quit prompt with an
-        // interstitial, and from the quit prompt it returns to the main screen.
+        // quit interstitial, and from the quit prompt it returns to the main screen.
         if (Input.GetKeyDown(KeyCode.Escape)) {
             if (state == STATE_WIN || state == STATE_LOSE) {
                 state = STATE_LEVEL;
@@ -450,7 +450,7 @@ public class Menu : MonoBehaviour {
                 state = STATE_MAIN;
             } else if (state == STATE_MAIN) {
                 state = STATE_QUIT;
-                ads.showInterstitial();
+                if (ads != null) ads.showQuitInterstitial();
             } else {
                 state = STATE_MAIN;
             }

@@ -111,7 +111,7 @@ public class ConfigTests {
   [InlineData("ads.enabled-when.value", "\"never\"", "adsEnabledWhen: Never")]
   [InlineData("ads.enabled-when.value", "\"always\"", "adsEnabledWhen: Always")]
   [InlineData("ads.enabled-when.value", "\"unlicensed\"", "adsEnabledWhen: Unlicensed[")]
-  [InlineData("ads.enabled-when.value", "\"sometimes\"", "Unknown 'ads enabled when'")]
+  [InlineData("ads.enabled-when.value", "\"sometimes\"", "Unknown 'ads enabled when': 'sometimes'")]
   [InlineData("ads.enabled-when.unlicensed.android-public-key", null, "android-public-key")]
   [InlineData("ads.revmob.banner-rects.bottom.left", null, "left-a")]
   public void readingRules(string key, string json, string expected) {

@@ -32,6 +32,10 @@ public class MenuTests : Play {
 
   [Fact]
   public void quitPromptGoesBackOnNoAndQuitsOnYes() {
+    start();
+    run("click 640 430");
+    Assert.Equal(Menu.STATE_QUIT, Menu.state);
+    Assert.DoesNotContain("Exception", printed);
     startWithAds();
     run("click 640 430", "frames 1");
     Assert.Equal(Menu.STATE_QUIT, Menu.state);
@@ -112,6 +116,10 @@ public class MenuTests : Play {
 
   [Fact]
   public void escapeStepsBackOneScreen() {
+    start();
+    run("key Escape");
+    Assert.Equal(Menu.STATE_QUIT, Menu.state);
+    Assert.DoesNotContain("Exception", printed);
     startWithAds(Menu.STATE_WIN);
     run("key Escape");
     Assert.Equal(Menu.STATE_LEVEL, Menu.state);
@@ -121,7 +129,7 @@ public class MenuTests : Play {
     Assert.Equal(Menu.STATE_MAIN, Menu.state);
     run("key Escape");
     Assert.Equal(Menu.STATE_QUIT, Menu.state);
-    Assert.Contains("Ads: interstitial on AdMob\n", printed.Split("midgame interstitials stopped")[1]);
+    Assert.Contains("Ads: quit interstitial on AdMob\n", printed.Split("midgame interstitials stopped")[1]);
     run("key Escape");
     Assert.Equal(Menu.STATE_MAIN, Menu.state);
   }
