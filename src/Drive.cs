@@ -40,7 +40,7 @@ public class Drive : MonoBehaviour
     private Texture backTexture;
     private Texture playTexture;
     private Texture jumpTexture;
-    private float oldMagnitutde;
+    private float oldMagnitude;
     public static bool childrenMergeDone;
     private Texture medal;
     private GUIStyle coinsStyle;
@@ -77,11 +77,11 @@ public class Drive : MonoBehaviour
 
     private void loadCoins()
     {
-        double[,] _coins = Levels.TEMP_COINS;
-        for (int i = 0; i < _coins.GetLength(0); i++)
+        double[,] coins = Levels.TEMP_COINS;
+        for (int i = 0; i < coins.GetLength(0); i++)
         {
-            GameObject go=Instantiate(Resources.Load("coin"), new Vector3((float)_coins[i, 0], (float)_coins[i, 1]+1.2f, (float)_coins[i, 2]), Quaternion.identity)as GameObject;
-            ((Animated)go.transform.FindChild("coin").GetComponent<Animated>()).enabled=false;
+            GameObject go=Instantiate(Resources.Load("coin"), new Vector3((float)coins[i, 0], (float)coins[i, 1]+1.2f, (float)coins[i, 2]), Quaternion.identity)as GameObject;
+            go.transform.FindChild("coin").GetComponent<Animated>().enabled=false;
         }
     }
 
@@ -122,10 +122,9 @@ public class Drive : MonoBehaviour
             if(i == level.GetLength(0) - 1){
                 endPoint=new Vector2((float) level[i,1], (float) level[i,2]);
                 float groundLength = 50 * (float) level[i,0];
-                // 0.017453292 converts degrees to radians; half the run is added because the
-                // piece is positioned by its centre.
-                float xEnd = groundLength * Mathf.Cos(0.017453292F * Mathf.Abs( (float) level[i,3]))/2f;
-                float yEnd = groundLength * Mathf.Sin(0.017453292F * (float) level[i,3])/2f;
+                // Half the run is added because the piece is positioned by its centre.
+                float xEnd = groundLength * Mathf.Cos(Mathf.Deg2Rad * Mathf.Abs( (float) level[i,3]))/2f;
+                float yEnd = groundLength * Mathf.Sin(Mathf.Deg2Rad * (float) level[i,3])/2f;
                 endPoint = endPoint + new Vector2(xEnd, yEnd);
             }
         }
@@ -210,8 +209,8 @@ public class Drive : MonoBehaviour
                 lift = UnityEngine.Random.Range(-10-Menu.level*2, 0);
                 length = 50 * r;
             }
-            yEnd = -length * Mathf.Sin(0.017453292F * lift);
-            length *= Mathf.Cos(Mathf.Abs(0.017453292F * lift));
+            yEnd = -length * Mathf.Sin(Mathf.Deg2Rad * lift);
+            length *= Mathf.Cos(Mathf.Abs(Mathf.Deg2Rad * lift));
             bottom = startPoint.y-yEnd;
         }
 
@@ -380,12 +379,12 @@ public class Drive : MonoBehaviour
         }
         // A speed change over 8 in one frame, such as a hard landing, starts half a second of
         // shake.
-        float delta = Mathf.Abs(oldMagnitutde - rigidbody.velocity.magnitude);
+        float delta = Mathf.Abs(oldMagnitude - rigidbody.velocity.magnitude);
         if (delta > 8)
         {
             shakeScreen();
         }
-        oldMagnitutde = rigidbody.velocity.magnitude;
+        oldMagnitude = rigidbody.velocity.magnitude;
         if (shakeCooldown > 0)
         {
             shakeCooldown -= Time.deltaTime;

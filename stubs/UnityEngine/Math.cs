@@ -54,6 +54,7 @@ namespace UnityEngine {
   }
 
   public static class Mathf {
+    public const float Deg2Rad = (float) (Math.PI * 2 / 360);
     public static int RoundToInt(float f) { return (int) Math.Round(f); }
     public static int FloorToInt(float f) { return (int) Math.Floor(f); }
     public static float Pow(float f, float p) { return (float) Math.Pow(f, p); }
