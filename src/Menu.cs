@@ -28,8 +28,8 @@ public class Menu : MonoBehaviour {
 		Screen.autorotateToLandscapeRight = true;
 		Screen.autorotateToPortrait = false;
 		Screen.autorotateToPortraitUpsideDown = false;
-		// -1 is SleepTimeout.NeverSleep, which keeps the screen on while the menu is idle.
-		Screen.sleepTimeout = -1;
+		// Keeps the screen on while the menu is idle.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		// This skips the layout pass. It is only valid while OnGUI uses no GUILayout calls.
 		useGUILayout = false;
@@ -58,7 +58,7 @@ public class Menu : MonoBehaviour {
 		textStyle.fontSize = Mathf.RoundToInt(Screen.height * 0.06f);
 		// Truncated, not rounded, to one decimal: a levelTime of 12.37 shows as "12.3 seconds". It
 		// is built once here, so it reflects Drive.levelTime at menu load.
-		secondsText = ((Mathf.FloorToInt(Drive.levelTime * 10)/10f).ToString()) + " seconds";
+		secondsText = (Mathf.FloorToInt(Drive.levelTime * 10)/10f) + " seconds";
 		textStyle.fontStyle = FontStyle.Bold;
 
 		// The side buttons are sized from height and anchored to the right edge. At 1080 px high,
@@ -237,36 +237,36 @@ public class Menu : MonoBehaviour {
 
 			float buttonXSize = Screen.width * 0.29f;
 			float buttonYSize = Screen.height * 0.37f;
-			Color textColor0 = new Color(0.59765625f, 0.2734375f, 0.05859375f);
+			Color outlineColor = new Color(0.59765625f, 0.2734375f, 0.05859375f);
 
 			Rect JumpRect = new Rect(Screen.width * 0.05f, Screen.height * 0.28f, buttonXSize, buttonYSize);
 			// The medal icon is a square a quarter of the button height. It sits just below each
 			// upgrade button, with the cost label to its right.
 			float medalHeightWidth = JumpRect.height*0.25f;
-			OGUI.DrawOutline(JumpRect, ""+ jumpLevel.ToString(), compLvlStyle, textColor0);
-			Rect medalRect0 = new Rect(JumpRect.x + JumpRect.width/2 - medalHeightWidth * 2.1f, JumpRect.y + JumpRect.height, medalHeightWidth, medalHeightWidth);
-			OGUI.DrawOutline(new Rect(medalRect0.x + medalRect0.width * 1.1f, medalRect0.y, medalRect0.width * 2f, medalRect0.height), getUpgradeCost(jumpLevel).ToString(), jumpCostStyle, textColor0);
-			GUI.DrawTexture(medalRect0, medal);
+			OGUI.DrawOutline(JumpRect, jumpLevel.ToString(), compLvlStyle, outlineColor);
+			Rect medalRect = new Rect(JumpRect.x + JumpRect.width/2 - medalHeightWidth * 2.1f, JumpRect.y + JumpRect.height, medalHeightWidth, medalHeightWidth);
+			OGUI.DrawOutline(new Rect(medalRect.x + medalRect.width * 1.1f, medalRect.y, medalRect.width * 2f, medalRect.height), getUpgradeCost(jumpLevel).ToString(), jumpCostStyle, outlineColor);
+			GUI.DrawTexture(medalRect, medal);
 
 			if (GUI.Button(JumpRect, "", GUIStyle.none)) {
 				upgradeJump();
 			}
 
 			Rect AccRect = new Rect(Screen.width * 0.065f + buttonXSize, Screen.height * 0.28f, buttonXSize, buttonYSize);
-			OGUI.DrawOutline(AccRect, ""+accLevel.ToString(), compLvlStyle, textColor0);
-			medalRect0 = new Rect(AccRect.x + AccRect.width/2 - medalHeightWidth * 2.1f, AccRect.y + AccRect.height, medalHeightWidth, medalHeightWidth);
-			OGUI.DrawOutline(new Rect(medalRect0.x + medalRect0.width * 1.1f, medalRect0.y, medalRect0.width * 2f, medalRect0.height), getUpgradeCost(accLevel).ToString(), accCostStyle, textColor0);
-			GUI.DrawTexture(medalRect0, medal);
+			OGUI.DrawOutline(AccRect, accLevel.ToString(), compLvlStyle, outlineColor);
+			medalRect = new Rect(AccRect.x + AccRect.width/2 - medalHeightWidth * 2.1f, AccRect.y + AccRect.height, medalHeightWidth, medalHeightWidth);
+			OGUI.DrawOutline(new Rect(medalRect.x + medalRect.width * 1.1f, medalRect.y, medalRect.width * 2f, medalRect.height), getUpgradeCost(accLevel).ToString(), accCostStyle, outlineColor);
+			GUI.DrawTexture(medalRect, medal);
 
 			if (GUI.Button(AccRect, "", GUIStyle.none)) {
 				upgradeAccelerometer();
 			}
 
 			Rect maxSpeedRect = new Rect(Screen.width * 0.08f + buttonXSize * 2, Screen.height * 0.28f, buttonXSize, buttonYSize);
-			OGUI.DrawOutline(maxSpeedRect, ""+maxSpeedLevel.ToString(), compLvlStyle, textColor0);
-			medalRect0 = new Rect(maxSpeedRect.x + maxSpeedRect.width/2 - medalHeightWidth * 2.1f, maxSpeedRect.y + maxSpeedRect.height, medalHeightWidth, medalHeightWidth);
-			OGUI.DrawOutline(new Rect(medalRect0.x + medalRect0.width * 1.1f, medalRect0.y, medalRect0.width * 2f, medalRect0.height), getUpgradeCost(maxSpeedLevel).ToString(), maxSpeedCostStyle, textColor0);
-			GUI.DrawTexture(medalRect0, medal);
+			OGUI.DrawOutline(maxSpeedRect, maxSpeedLevel.ToString(), compLvlStyle, outlineColor);
+			medalRect = new Rect(maxSpeedRect.x + maxSpeedRect.width/2 - medalHeightWidth * 2.1f, maxSpeedRect.y + maxSpeedRect.height, medalHeightWidth, medalHeightWidth);
+			OGUI.DrawOutline(new Rect(medalRect.x + medalRect.width * 1.1f, medalRect.y, medalRect.width * 2f, medalRect.height), getUpgradeCost(maxSpeedLevel).ToString(), maxSpeedCostStyle, outlineColor);
+			GUI.DrawTexture(medalRect, medal);
 
 			if (GUI.Button(maxSpeedRect, "", GUIStyle.none)) {
 				upgradeMaxSpeed();
