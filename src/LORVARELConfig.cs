@@ -345,8 +345,8 @@ public partial class LORVARELConfig {
       return string.Format(
         "Interstitials[" +
         "startDelay: {0}, quitDelay: {1}, manual: {2}, midgame: {3}, " +
-        "refreshPeriod: {4}, globalDelay: {7}, globalCooldown: {5}, adNetworks: {6}]",
-        startDelay, quitDelay, manual, midgame, refreshPeriod, globalCooldown, adNetworks, globalDelay
+        "refreshPeriod: {4}, globalDelay: {5}, globalCooldown: {6}, adNetworks: {7}]",
+        startDelay, quitDelay, manual, midgame, refreshPeriod, globalDelay, globalCooldown, adNetworks
       );
     }
   }
