@@ -1,4 +1,4 @@
-// The config jobs: apply, geocode and the reading rules, through LORVARELConfig itself.
+// Config tests: apply, geocode and the reading rules, through LORVARELConfig itself.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The car's jobs, through Drive in scene Level as the example builds it.
+// Car tests, through Drive in scene Level as the example builds it.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;

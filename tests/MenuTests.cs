@@ -1,4 +1,4 @@
-// The menu's jobs and its ads, through Menu in the scene that the example builds.
+// Menu and ads tests, through Menu in the scene that the example builds.
 using System.IO;
 using System.Linq;
 using UnityEngine;
